@@ -72,8 +72,7 @@ namespace AnthStat.Domain
         }
 
         /// <summary>
-        /// Rebuilds one measurement. IsRecumbent and HasOedema are written to the file but not read
-        /// back here, so they keep the Measurement defaults after loading.
+        /// Rebuilds one measurement.
         /// </summary>
         private static Measurement CreateMeasurement(XElement x, Person person)
         {
@@ -83,6 +82,8 @@ namespace AnthStat.Domain
                                               DateTime.Parse(x.Element("DateMeasurement").Value, CultureInfo.InvariantCulture))
             {
                 IsDateMeasurementEstimated = bool.Parse(x.Element("IsDateMeasurementEstimated").Value),
+                IsRecumbent = bool.Parse(x.Element("IsRecumbent").Value),
+                HasOedema = bool.Parse(x.Element("HasOedema").Value),
 
                 DateUpdated = DateTime.Parse(x.Attribute("DateUpdated").Value, CultureInfo.InvariantCulture),
 
@@ -543,8 +544,8 @@ namespace AnthStat.Domain
         }
 
         /// <summary>
-        /// Updates only the measurement's own fields; the stored CDCResults and WHOResults values
-        /// are left as they were.
+        /// Updates the measurement's own fields and replaces its stored CDCResults and WHOResults
+        /// with the current scores.
         /// </summary>
         private void SetMeasurementXElementValue(Measurement model, XElement element)
         {
@@ -571,6 +572,10 @@ namespace AnthStat.Domain
             // present.
             element.Element("Notes").SetValue(model.Notes);
             element.Element("Location").SetValue(model.Location);
+
+            XElement current = CreateMeasurementXElement(model);
+            element.Element("CDCResults").ReplaceWith(current.Element("CDCResults"));
+            element.Element("WHOResults").ReplaceWith(current.Element("WHOResults"));
         }
 
         public XmlPersonRepository(string fileName, XName entityName)
