@@ -221,7 +221,7 @@ namespace AnthStat.WPF.Applications
 					//
 					// ENA Specific Headers
 					//
-					if (this._projectViewModel.DataCaptureMode == DataCaptureMode.SurveyByCrossSectionalData)
+					if (this._projectViewModel.DataCaptureMode == DataCaptureMode.NutritionalSurvey)
 					{
 						sb.Append("Team;");
 						sb.Append("Cluster;");
@@ -329,7 +329,7 @@ namespace AnthStat.WPF.Applications
 							//
 							// ENA Specific
 							//
-							if (this._projectViewModel.DataCaptureMode == DataCaptureMode.SurveyByCrossSectionalData)
+							if (this._projectViewModel.DataCaptureMode == DataCaptureMode.NutritionalSurvey)
 							{
 								sb.Append(personViewModel.Team).Append(";");
 								sb.Append(personViewModel.Cluster).Append(";");

@@ -17,7 +17,7 @@ namespace AnthStat.WPF.Applications
 				"Yuritania School System",
 				string.Empty,
 				"C:\\Users\\pelmemex_000\\Documents\\Visual Studio 2013\\Projects\\AnthStat\\bin\\Debug\\Projects\\SampleAnthStatFile.apj",
-				DataCaptureMode.SurveyByLongitudinalData);
+				DataCaptureMode.IndividualAssessments);
 
 			this.PeopleCollection = new ObservableCollection<PersonViewModel>();
 

@@ -429,7 +429,7 @@ namespace AnthStat.WPF.Applications
 			this.IsShowingNewPersonPrompt = true;
 
 			// If we're in ENA mode automatically add a blank measurement for the person we added now
-			if (this.DataCaptureMode == DataCaptureMode.SurveyByCrossSectionalData
+			if (this.DataCaptureMode == DataCaptureMode.NutritionalSurvey
 				&& viewModel.AddMeasurementCommand.CanExecute(null))
 			{
 				viewModel.AddMeasurementCommand.Execute(null);
