@@ -45,9 +45,9 @@ namespace AnthStat.WPF.Presentation
                     // no parameter.
                     viewModel.CloseAndSaveProjectCommand.Execute(null);
                 }
-                // Persist the application settings
-                Settings.Default.Save();
             }
+            // Persist the application settings
+            Settings.Default.Save();
         }
 
         private void btnOptions_Click(object sender, System.Windows.RoutedEventArgs e)

@@ -202,7 +202,7 @@ namespace AnthStat.WPF.Presentation.Controls
                             double x = GetReferenceData[i, 0] / 12;
                             // The non-short-circuit & is harmless here because both sides are
                             // plain comparisons with no side effects.
-                            if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(YAxisEndValueProperty))
+                            if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(XAxisEndValueProperty))
                             {
                                 x = x - (double)XAxisStartValue;
                                 double y = GetReferenceData[i, j] - (double)YAxisStartValue;
@@ -383,7 +383,7 @@ namespace AnthStat.WPF.Presentation.Controls
                                 // This factor converts column 0 onto the same scale as the x-axis
                                 // start and end values.
                                 double x = GetReferenceData[i, 0] * 0.00273785;
-                                if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(YAxisEndValueProperty))
+                                if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(XAxisEndValueProperty))
                                 {
                                     x = x - (double)XAxisStartValue;
                                     double y = GetReferenceData[i, j] - (double)YAxisStartValue;
@@ -545,7 +545,7 @@ namespace AnthStat.WPF.Presentation.Controls
                         for (int i = 0; i < GetReferenceData.Length / 16 - 1; i++)
                         {
                             double x = GetReferenceData[i, 0] / 12;
-                            if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(YAxisEndValueProperty))
+                            if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(XAxisEndValueProperty))
                             {
                                 x = x - (double)XAxisStartValue;
                                 double y = GetReferenceData[i, j] - (double)YAxisStartValue;
@@ -739,7 +739,7 @@ namespace AnthStat.WPF.Presentation.Controls
                             // Same conversion factor as the WHO percentile chart, so both charts
                             // share the x scale.
                             double x = GetReferenceData[i, 0] * 0.00273785;
-                            if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(YAxisEndValueProperty))
+                            if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(XAxisEndValueProperty))
                             {
                                 x = x - (double)XAxisStartValue;
                                 double y = GetReferenceData[i, j] - (double)YAxisStartValue;

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using AnthStat.Domain;
 using AnthStat.WPF.Applications.Models;
 
 namespace AnthStat.WPF.Presentation.Controls
@@ -11,8 +14,8 @@ namespace AnthStat.WPF.Presentation.Controls
     public sealed partial class IndicatorChartControl : ItemsControl
     {
         /// <summary>
-        /// Reference tables shared by every instance of the control; they are declared here but
-        /// nothing in this part of the class assigns them, so each stays null until filled.
+        /// Reference tables shared by every instance of the control, filled once by the static
+        /// constructor. Each row is x, then the sizes of the curves.
         /// </summary>
         static double[,] MaleWHOBMIData;
         static double[,] FemaleWHOBMIData;
@@ -78,6 +81,94 @@ namespace AnthStat.WPF.Presentation.Controls
 
         static double[,] FemaleCDCWAData;
         static double[,] MaleCDCWAData;
+
+        /// <summary>
+        /// The z-scores of the WHO percentile columns: 0.1st, 1st, 3rd, 5th, 10th, 15th, 25th, 50th,
+        /// 75th, 85th, 90th, 95th, 97th, 99th and 99.9th.
+        /// </summary>
+        static readonly double[] WHOPercentileZScores =
+            { -3.090232, -2.326348, -1.880794, -1.644854, -1.281552, -1.036433, -0.67449, 0, 0.67449, 1.036433, 1.281552, 1.644854, 1.880794, 2.326348, 3.090232 };
+
+        /// <summary>
+        /// The z-scores of the WHO SD columns, -4 to +4.
+        /// </summary>
+        static readonly double[] SDZScores = { -4, -3, -2, -1, 0, 1, 2, 3, 4 };
+
+        /// <summary>
+        /// The z-scores of the CDC percentile columns: 3rd, 5th, 10th, 25th, 50th, 75th, 85th, 90th
+        /// and 95th.
+        /// </summary>
+        static readonly double[] CDCPercentileZScores = { -1.880794, -1.644854, -1.281552, -0.67449, 0, 0.67449, 1.036433, 1.281552, 1.644854 };
+
+        /// <summary>
+        /// Fills the reference tables from the LMS tables the domain reads. WHO 2006 x is age in
+        /// days, WHO 2007 and CDC x age in months. CDC weight takes the infant table below 24
+        /// months and the 2 to 20 year table from then on, as the CDC scores do.
+        /// </summary>
+        static IndicatorChartControl()
+        {
+            MaleWHOBMIData = CreateTable(LmsReference.GetRows("bmianthro", Sex.Male), WHOPercentileZScores);
+            FemaleWHOBMIData = CreateTable(LmsReference.GetRows("bmianthro", Sex.Female), WHOPercentileZScores);
+            MaleWHO2006HAData = CreateTable(LmsReference.GetRows("lenanthro", Sex.Male), WHOPercentileZScores);
+            FemaleWHO2006HAData = CreateTable(LmsReference.GetRows("lenanthro", Sex.Female), WHOPercentileZScores);
+            MaleWHO2006WAData = CreateTable(LmsReference.GetRows("weianthro", Sex.Male), WHOPercentileZScores);
+            FemaleWHO2006WAData = CreateTable(LmsReference.GetRows("weianthro", Sex.Female), WHOPercentileZScores);
+            MaleWHO2006HCData = CreateTable(LmsReference.GetRows("hcanthro", Sex.Male), WHOPercentileZScores);
+            FemaleWHO2006HCData = CreateTable(LmsReference.GetRows("hcanthro", Sex.Female), WHOPercentileZScores);
+            MaleWHO2006ACData = CreateTable(LmsReference.GetRows("acanthro", Sex.Male), WHOPercentileZScores);
+            FemaleWHO2006ACData = CreateTable(LmsReference.GetRows("acanthro", Sex.Female), WHOPercentileZScores);
+
+            MaleWHO2006BMIData_SD = CreateTable(LmsReference.GetRows("bmianthro", Sex.Male), SDZScores);
+            FemaleWHO2006BMIData_SD = CreateTable(LmsReference.GetRows("bmianthro", Sex.Female), SDZScores);
+            MaleWHO2006HAData_SD = CreateTable(LmsReference.GetRows("lenanthro", Sex.Male), SDZScores);
+            FemaleWHO2006HAData_SD = CreateTable(LmsReference.GetRows("lenanthro", Sex.Female), SDZScores);
+            MaleWHO2006WAData_SD = CreateTable(LmsReference.GetRows("weianthro", Sex.Male), SDZScores);
+            FemaleWHO2006WAData_SD = CreateTable(LmsReference.GetRows("weianthro", Sex.Female), SDZScores);
+            MaleWHO2006HCData_SD = CreateTable(LmsReference.GetRows("hcanthro", Sex.Male), SDZScores);
+            FemaleWHO2006HCData_SD = CreateTable(LmsReference.GetRows("hcanthro", Sex.Female), SDZScores);
+            MaleWHO2006ACData_SD = CreateTable(LmsReference.GetRows("acanthro", Sex.Male), SDZScores);
+            FemaleWHO2006ACData_SD = CreateTable(LmsReference.GetRows("acanthro", Sex.Female), SDZScores);
+
+            MaleWHO2007BMIData_SD = CreateTable(LmsReference.GetRows("bfawho2007", Sex.Male), SDZScores);
+            FemaleWHO2007BMIData_SD = CreateTable(LmsReference.GetRows("bfawho2007", Sex.Female), SDZScores);
+            MaleWHO2007HAData_SD = CreateTable(LmsReference.GetRows("hfawho2007", Sex.Male), SDZScores);
+            FemaleWHO2007HAData_SD = CreateTable(LmsReference.GetRows("hfawho2007", Sex.Female), SDZScores);
+            MaleWHO2007WAData_SD = CreateTable(LmsReference.GetRows("wfawho2007", Sex.Male), SDZScores);
+            FemaleWHO2007WAData_SD = CreateTable(LmsReference.GetRows("wfawho2007", Sex.Female), SDZScores);
+
+            MaleWHO2007BMIData = CreateTable(LmsReference.GetRows("bfawho2007", Sex.Male), WHOPercentileZScores);
+            FemaleWHO2007BMIData = CreateTable(LmsReference.GetRows("bfawho2007", Sex.Female), WHOPercentileZScores);
+            MaleWHO2007HAData = CreateTable(LmsReference.GetRows("hfawho2007", Sex.Male), WHOPercentileZScores);
+            FemaleWHO2007HAData = CreateTable(LmsReference.GetRows("hfawho2007", Sex.Female), WHOPercentileZScores);
+            MaleWHO2007WAData = CreateTable(LmsReference.GetRows("wfawho2007", Sex.Male), WHOPercentileZScores);
+            FemaleWHO2007WAData = CreateTable(LmsReference.GetRows("wfawho2007", Sex.Female), WHOPercentileZScores);
+
+            FemaleCDCBMIData = CreateTable(LmsReference.GetRows("bmiagerev", Sex.Female), CDCPercentileZScores);
+            MaleCDCBMIData = CreateTable(LmsReference.GetRows("bmiagerev", Sex.Male), CDCPercentileZScores);
+            FemaleCDCHCData = CreateTable(LmsReference.GetRows("hcageinf", Sex.Female), CDCPercentileZScores);
+            MaleCDCHCData = CreateTable(LmsReference.GetRows("hcageinf", Sex.Male), CDCPercentileZScores);
+            FemaleCDCWAData = CreateTable(LmsReference.GetRows("wtageinf", Sex.Female).Where(r => r[0] < 24).Concat(LmsReference.GetRows("wtage", Sex.Female)), CDCPercentileZScores);
+            MaleCDCWAData = CreateTable(LmsReference.GetRows("wtageinf", Sex.Male).Where(r => r[0] < 24).Concat(LmsReference.GetRows("wtage", Sex.Male)), CDCPercentileZScores);
+        }
+
+        /// <summary>
+        /// One table row per LMS row: its x, then the size at each of the z-scores.
+        /// </summary>
+        static double[,] CreateTable(IEnumerable<double[]> lmsRows, double[] zScores)
+        {
+            var rows = lmsRows.ToList();
+            var table = new double[rows.Count, zScores.Length + 1];
+            for (int i = 0; i < rows.Count; i++)
+            {
+                table[i, 0] = rows[i][0];
+                for (int j = 0; j < zScores.Length; j++)
+                {
+                    table[i, j + 1] = LmsReference.GetValue(rows[i], zScores[j]);
+                }
+            }
+
+            return table;
+        }
 
         /// <summary>
         /// Defaults to true, so percentile display is on unless turned off.

@@ -9,7 +9,8 @@ namespace AnthStat.WPF.Presentation.Controls
     public partial class IndividualAssessmentsView : UserControl
     {
         /// <summary>
-        /// Only loads the XAML, which declares the toggle buttons and the demographics grid.
+        /// Only loads the XAML: the people, the selected person's demographics grid and
+        /// measurements behind their toggle buttons, and the add and remove prompts.
         /// </summary>
         public IndividualAssessmentsView()
         {

@@ -9,7 +9,8 @@ namespace AnthStat.WPF.Presentation.Controls
     public partial class MainMenu : UserControl
     {
         /// <summary>
-        /// Only loads the XAML, which declares a single named scroll viewer.
+        /// Only loads the XAML: a scroll viewer with tabs for the projects, a new project, the
+        /// nutritional calculator and About.
         /// </summary>
         public MainMenu()
         {

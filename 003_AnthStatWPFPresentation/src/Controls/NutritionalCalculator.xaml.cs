@@ -10,7 +10,8 @@ namespace AnthStat.WPF.Presentation.Controls
     public partial class NutritionalCalculator : UserControl
     {
         /// <summary>
-        /// Only loads the XAML, which declares the estimated date-of-birth checkbox.
+        /// Only loads the XAML: sex, date of birth with its estimated checkbox, the measurement
+        /// inputs and the outputs.
         /// </summary>
         public NutritionalCalculator()
         {

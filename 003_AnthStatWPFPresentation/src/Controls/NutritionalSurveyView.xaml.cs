@@ -8,7 +8,8 @@ namespace AnthStat.WPF.Presentation.Controls
     public partial class NutritionalSurveyView : UserControl
     {
         /// <summary>
-        /// Only loads the XAML, which declares an empty grid.
+        /// Only loads the XAML: the surveyed children, the selected child with its measurement and
+        /// outputs, and the add and remove prompts.
         /// </summary>
         public NutritionalSurveyView()
         {

@@ -8,7 +8,7 @@ namespace AnthStat.WPF.Presentation.Controls
     public partial class ProjectTypeChooser : UserControl
     {
         /// <summary>
-        /// Only loads the XAML, which declares an empty grid.
+        /// Only loads the XAML: the new project's name and a button for each project type.
         /// </summary>
         public ProjectTypeChooser()
         {
