@@ -167,7 +167,8 @@ namespace AnthStat.WPF.Applications
 
 		/// <summary>
 		/// Creates a project of the given type named NewProjectName in the Projects folder, saves
-		/// it, lists it and opens it.
+		/// it, lists it and opens it. A name that a file name can't hold, or whose project file
+		/// already exists, is refused.
 		/// </summary>
 		public ICommand CreateProjectCommand
 		{
@@ -193,7 +194,9 @@ namespace AnthStat.WPF.Applications
 
 		private bool CanExecuteCreateProjectCommand(ProjectTypeViewModel projectType)
 		{
-			return projectType != null && !string.IsNullOrWhiteSpace(this.NewProjectName);
+			return projectType != null && !string.IsNullOrWhiteSpace(this.NewProjectName)
+				&& this.NewProjectName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0
+				&& !File.Exists(Path.Combine(this._projectsFolder, this.NewProjectName + ".apj"));
 		}
 
 		#endregion Commands
