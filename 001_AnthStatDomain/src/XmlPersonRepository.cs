@@ -41,7 +41,7 @@ namespace AnthStat.Domain
                 FirstName = x.Element("FirstName").Value,
                 LastName = x.Element("LastName").Value,
                 SexString = x.Element("Sex").Value,
-                DateBirth = DateTime.Parse(x.Element("DateBirth").Value, CultureInfo.InvariantCulture),
+                DateBirth = string.IsNullOrEmpty(x.Element("DateBirth").Value) ? (DateTime?)null : DateTime.Parse(x.Element("DateBirth").Value, CultureInfo.InvariantCulture),
                 IsDateBirthEstimated = bool.Parse(x.Element("IsDateBirthEstimated").Value),
                 StreetAddress = x.Element("StreetAddress").Value,
                 City = x.Element("City").Value,
@@ -462,9 +462,8 @@ namespace AnthStat.Domain
             element.Element("FirstName").SetValue(model.FirstName);
             element.Element("LastName").SetValue(model.LastName);
             element.Element("Sex").SetValue(model.SexString);
-            // DateBirth.Value throws InvalidOperationException when the birth date is null, unlike
-            // CreateXElement, which writes an empty string for it.
-            element.Element("DateBirth").SetValue(model.DateBirth.Value.ToString(CultureInfo.InvariantCulture));
+            // An unset birth date is written as an empty string, as CreateXElement writes it.
+            element.Element("DateBirth").SetValue(model.DateBirth.HasValue ? model.DateBirth.Value.ToString(CultureInfo.InvariantCulture) : string.Empty);
             element.Element("IsDateBirthEstimated").SetValue(model.IsDateBirthEstimated);
             element.Element("StreetAddress").SetValue(model.StreetAddress);
             element.Element("City").SetValue(model.City);

@@ -138,6 +138,21 @@ namespace AnthStat.Domain.Tests
         }
 
         [Fact]
+        public void PersonWithoutBirthDateIsKeptThroughSaveChangeAndReopen()
+        {
+            var project = new Project("P", string.Empty, DataCaptureMode.IndividualAssessments);
+            AddPerson(project, "X", Sex.Female, new DateTime(2025, 1, 1), 0).DateBirth = null;
+            project.SetFileLocation(this._path);
+
+            Project reopened = this.SaveAndReopen(project);
+            reopened.People.Single().FirstName = "Y";
+            Project third = this.SaveAndReopen(reopened);
+
+            Assert.Equal("Y", third.People.Single().FirstName);
+            Assert.Null(third.People.Single().DateBirth);
+        }
+
+        [Fact]
         public void FileWithoutPeopleOrWithAnIncompletePersonCannotBeOpened()
         {
             File.WriteAllText(this._path, "<Project Name=\"P\" />");
