@@ -331,25 +331,25 @@ namespace AnthStat.WPF.Applications
 							//
 							if (this._projectViewModel.DataCaptureMode == DataCaptureMode.NutritionalSurvey)
 							{
-								sb.Append(personViewModel.Team).Append(";");
+								sb.Append(Escape(personViewModel.Team)).Append(";");
 								sb.Append(personViewModel.Cluster).Append(";");
-								sb.Append(personViewModel.Household).Append(";");
+								sb.Append(Escape(personViewModel.Household)).Append(";");
 							}
 
-							sb.Append(personViewModel.LastName).Append(";");
-							sb.Append(personViewModel.FirstName).Append(";");
+							sb.Append(Escape(personViewModel.LastName)).Append(";");
+							sb.Append(Escape(personViewModel.FirstName)).Append(";");
 							sb.Append(personViewModel.Sex).Append(";");
 
 							sb.Append(personViewModel.DateBirth).Append(";");
 							sb.Append(personViewModel.IsDateBirthEstimated).Append(";");
 
-							sb.Append(personViewModel.StreetAddress).Append(";");
-							sb.Append(personViewModel.City).Append(";");
-							sb.Append(personViewModel.Adm1).Append(";");
-							sb.Append(personViewModel.Adm2).Append(";");
-							sb.Append(personViewModel.Adm3).Append(";");
-							sb.Append(personViewModel.PostalCode).Append(";");
-							sb.Append(personViewModel.Country).Append(";");
+							sb.Append(Escape(personViewModel.StreetAddress)).Append(";");
+							sb.Append(Escape(personViewModel.City)).Append(";");
+							sb.Append(Escape(personViewModel.Adm1)).Append(";");
+							sb.Append(Escape(personViewModel.Adm2)).Append(";");
+							sb.Append(Escape(personViewModel.Adm3)).Append(";");
+							sb.Append(Escape(personViewModel.PostalCode)).Append(";");
+							sb.Append(Escape(personViewModel.Country)).Append(";");
 
 							//
 							// Measurement
@@ -378,7 +378,7 @@ namespace AnthStat.WPF.Applications
 
 							sb.Append(measurement.IsRecumbent).Append(";");
 
-							sb.Append(measurement.Notes).Append(";");
+							sb.Append(Escape(measurement.Notes)).Append(";");
 
 							sb.Append(measurement.WHOBMIP).Append(";");
 							sb.Append(measurement.WHOBMIZ).Append(";");
@@ -407,12 +407,13 @@ namespace AnthStat.WPF.Applications
 					writer.WriteLine();
 				}
 
-				// Set only when the whole file was written. On failure it keeps the empty value
-				// set before the export started.
+				// Set only when the whole file was written. On failure it tells why instead.
 				this.RecordsExported = recordsExported + " records written.";
+				returnResult = true;
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				this.RecordsExported = "Export failed: " + ex.Message;
 				returnResult = false;
 			}
 			finally
@@ -421,6 +422,20 @@ namespace AnthStat.WPF.Applications
 			}
 
 			return returnResult;
+		}
+
+		/// <summary>
+		/// Quotes a text that holds the separator, a quote or a line break, doubling its quotes,
+		/// so that it stays one field of its row.
+		/// </summary>
+		private static string Escape(string value)
+		{
+			if (value == null || value.IndexOfAny(new[] { ';', '"', '\r', '\n' }) < 0)
+			{
+				return value;
+			}
+
+			return "\"" + value.Replace("\"", "\"\"") + "\"";
 		}
 	}
 }

@@ -66,7 +66,14 @@ namespace AnthStat.WPF.Applications
 
 			}, System.Threading.CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default).ContinueWith(task =>
 			{
-				// Runs on the UI thread after population, even if the load task faulted.
+				// Runs on the UI thread after population. A faulted load keeps the load screen,
+				// showing why, and builds no views, so no empty project is shown in its place.
+				if (task.IsFaulted)
+				{
+					this.ProjectLoadStatus = String.Format("Project '{0}' could not be loaded: {1}", name, task.Exception.GetBaseException().Message);
+					return;
+				}
+
 				// Per-person views and ChildrenView are built here so they belong to the UI
 				// thread.
 				this.InitializeCollectionViews();
@@ -124,7 +131,8 @@ namespace AnthStat.WPF.Applications
 		{
 			if (string.IsNullOrEmpty(filePath))
 			{
-				// Bindings read Name from Project, so Name is raised after Project is replaced.
+				// Bindings read Name and Description from Project, so both are raised after
+				// Project is replaced.
 				this.Project = new Project(name, description, dataCaptureMode);
 			}
 			else
@@ -133,6 +141,7 @@ namespace AnthStat.WPF.Applications
 			}
 
 			this.RaisePropertyChanged("Name");
+			this.RaisePropertyChanged("Description");
 		}
 
 		private void PopulateCollections()
@@ -551,9 +560,12 @@ namespace AnthStat.WPF.Applications
 
 		#region Can Executes
 
+		/// <summary>
+		/// A project whose file could not be read has nothing to save.
+		/// </summary>
 		private bool CanExecuteSaveCommand()
 		{
-			if (!this.CanExecuteAddPersonCommand())
+			if (this.Project == null || !this.CanExecuteAddPersonCommand())
 			{
 				return false;
 			}
