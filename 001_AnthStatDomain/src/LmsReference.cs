@@ -14,6 +14,12 @@ namespace AnthStat.Domain
     /// </summary>
     public static class LmsReference
     {
+        /// <summary>
+        /// The average month in days, by which an age in days becomes the months that the WHO
+        /// 2007 and CDC tables take.
+        /// </summary>
+        public const double DaysPerMonth = 30.4375;
+
         private static readonly ConcurrentDictionary<string, Dictionary<Sex, IList<double[]>>> Tables =
             new ConcurrentDictionary<string, Dictionary<Sex, IList<double[]>>>();
 

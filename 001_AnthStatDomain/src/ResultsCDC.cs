@@ -5,11 +5,6 @@ namespace AnthStat.Domain
     /// </summary>
     public class ResultsCDC : IResults
     {
-        /// <summary>
-        /// CDC tables take the age in months.
-        /// </summary>
-        private const double DaysPerMonth = 30.4375;
-
         public ResultsCDC(Measurement measurement)
         {
             this.Measurement = measurement;
@@ -36,7 +31,7 @@ namespace AnthStat.Domain
         {
             Measurement m = this.Measurement;
             Sex sex = m.Person.Sex;
-            double months = m.AgeDays / DaysPerMonth;
+            double months = m.AgeDays / LmsReference.DaysPerMonth;
             bool isInfant = months < 24;
 
             this.WeightForAgeZ = LmsReference.GetZScore(isInfant ? "wtageinf" : "wtage", sex, months, m.Weight);

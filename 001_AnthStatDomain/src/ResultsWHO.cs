@@ -6,8 +6,6 @@ namespace AnthStat.Domain
     /// </summary>
     public class ResultsWHO : IResults
     {
-        private const double DaysPerMonth = 30.4375;
-
         public ResultsWHO(Measurement measurement)
         {
             this.Measurement = measurement;
@@ -77,7 +75,7 @@ namespace AnthStat.Domain
             }
             else
             {
-                double months = days / DaysPerMonth;
+                double months = days / LmsReference.DaysPerMonth;
                 this.WeightForAgeZ = GetRestrictedZScore("wfawho2007", sex, months, weight);
                 this.StatureForAgeZ = LmsReference.GetZScore("hfawho2007", sex, months, m.Height);
                 this.BMIForAgeZ = GetRestrictedZScore("bfawho2007", sex, months, m.HasOedema ? null : m.BodyMassIndex);

@@ -59,7 +59,7 @@ namespace AnthStat.WPF.Applications
 		}
 
 		public double AgeDays { get { return this.Measurement.AgeDays; } }
-		public double AgeMonths { get { return this.Measurement.AgeDays / 30.4375; } }
+		public double AgeMonths { get { return this.Measurement.AgeDays / LmsReference.DaysPerMonth; } }
 		public double AgeYears { get { return this.Measurement.AgeDays / 365.25; } }
 		public double? BodyMassIndex { get { return this.Measurement.BodyMassIndex; } }
 
