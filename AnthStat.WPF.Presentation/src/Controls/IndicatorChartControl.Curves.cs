@@ -146,40 +146,40 @@ namespace AnthStat.WPF.Presentation.Controls
                 // to 20 gives 600 / 18 = 33.3 px per unit. If the start and end values are equal,
                 // the divisor is zero, and the scale becomes infinite or NaN under double
                 // arithmetic.
-                double xLineHeight = width / ((double)GetValue(XAxisEndValueProperty) - (double)GetValue(XAxisStartValueProperty));
+                double xRatio = width / ((double)GetValue(XAxisEndValueProperty) - (double)GetValue(XAxisStartValueProperty));
                 // Pixels per y-axis unit. For example, a 400 px tall canvas with a y-axis from 10
                 // to 30 gives 20 px per unit. Equal start and end values make the scale infinite
                 // or NaN.
-                double yLineHeight = height / ((double)GetValue(YAxisEndValueProperty) - (double)GetValue(YAxisStartValueProperty));
+                double yRatio = height / ((double)GetValue(YAxisEndValueProperty) - (double)GetValue(YAxisStartValueProperty));
 
-                double[,] GetReferenceData;
+                double[,] referenceData;
                 // Used when Sex is neither "F" nor "M", so an unknown sex falls back to the male
                 // table.
-                GetReferenceData = (double[,])IndicatorChartControl.MaleCDCBMIData;
+                referenceData = IndicatorChartControl.MaleCDCBMIData;
 
                 // Comparison is ordinal and case-sensitive. Any other YAxisPath returns before
                 // anything is drawn.
-                if (YAxisPath.ToString().Equals("BodyMassIndex"))
+                if (YAxisPath.Equals("BodyMassIndex"))
                 {
 
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleCDCBMIData; }
+                    { referenceData = IndicatorChartControl.FemaleCDCBMIData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleCDCBMIData; }
+                    { referenceData = IndicatorChartControl.MaleCDCBMIData; }
                 }
-                else if (YAxisPath.ToString().Equals("Weight"))
+                else if (YAxisPath.Equals("Weight"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleCDCWAData; }
+                    { referenceData = IndicatorChartControl.FemaleCDCWAData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleCDCWAData; }
+                    { referenceData = IndicatorChartControl.MaleCDCWAData; }
                 }
-                else if (YAxisPath.ToString().Equals("HeadCircumference"))
+                else if (YAxisPath.Equals("HeadCircumference"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleCDCHCData; }
+                    { referenceData = IndicatorChartControl.FemaleCDCHCData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleCDCHCData; }
+                    { referenceData = IndicatorChartControl.MaleCDCHCData; }
                 }
                 else
                 { return; }
@@ -195,17 +195,17 @@ namespace AnthStat.WPF.Presentation.Controls
 
                         // Row count is Length divided by the column count. The bound stops one row
                         // short, so the final table row is never plotted.
-                        for (int i = 0; i < GetReferenceData.Length / GetReferenceData.GetLength(1) - 1; i++)
+                        for (int i = 0; i < referenceData.Length / referenceData.GetLength(1) - 1; i++)
                         {
                             // Dividing by 12 puts column 0 on the same scale as the x-axis start
                             // and end values.
-                            double x = GetReferenceData[i, 0] / 12;
+                            double x = referenceData[i, 0] / 12;
                             // The non-short-circuit & is harmless here because both sides are
                             // plain comparisons with no side effects.
                             if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(XAxisEndValueProperty))
                             {
-                                x = x - (double)XAxisStartValue;
-                                double y = GetReferenceData[i, j] - (double)YAxisStartValue;
+                                x = x - XAxisStartValue;
+                                double y = referenceData[i, j] - YAxisStartValue;
                                 // The start point is the first row that passed the range check,
                                 // not necessarily row 0. That first point is also added to the
                                 // Bezier points below.
@@ -215,15 +215,15 @@ namespace AnthStat.WPF.Presentation.Controls
                                     // height to put larger values higher. For example, with height
                                     // 400, a y-axis starting at 10 and 20 px per unit, the value
                                     // 15 maps to 400 - 5 * 20 = 300.
-                                    segment.StartPoint = new Point(x * xLineHeight, height - (y * yLineHeight));
+                                    segment.StartPoint = new Point(x * xRatio, height - (y * yRatio));
                                     start = false;
                                 }
-                                bezierSegment.Points.Add(new Point(x * xLineHeight, height - (y * yLineHeight)));
+                                bezierSegment.Points.Add(new Point(x * xRatio, height - (y * yRatio)));
 
                                 // Row count - 2 is the last row this loop visits, so the label
                                 // sits at the right end of the curve. It only appears if that row
                                 // also passed the range check above.
-                                if (i == (GetReferenceData.Length / GetReferenceData.GetLength(1) - 2))
+                                if (i == (referenceData.Length / referenceData.GetLength(1) - 2))
                                 {
                                     TextBlock text = new TextBlock();
                                     text.FontSize = 12;
@@ -256,10 +256,10 @@ namespace AnthStat.WPF.Presentation.Controls
                                             break;
                                     }
 
-                                    Canvas.SetLeft(text, x * xLineHeight);
+                                    Canvas.SetLeft(text, x * xRatio);
                                     // The label is raised 5 px so it sits roughly centred on the
                                     // curve end.
-                                    Canvas.SetTop(text, (height - y * yLineHeight - 5));
+                                    Canvas.SetTop(text, (height - y * yRatio - 5));
                                     canvasMain.Children.Add(text);
                                 }
                             }
@@ -320,48 +320,48 @@ namespace AnthStat.WPF.Presentation.Controls
 
                 double width = canvasMain.ActualWidth;
                 double height = canvasMain.ActualHeight;
-                double xLineHeight = width / ((double)GetValue(XAxisEndValueProperty) - (double)GetValue(XAxisStartValueProperty));
-                double yLineHeight = height / ((double)GetValue(YAxisEndValueProperty) - (double)GetValue(YAxisStartValueProperty));
+                double xRatio = width / ((double)GetValue(XAxisEndValueProperty) - (double)GetValue(XAxisStartValueProperty));
+                double yRatio = height / ((double)GetValue(YAxisEndValueProperty) - (double)GetValue(YAxisStartValueProperty));
 
-                double[,] GetReferenceData;
+                double[,] referenceData;
                 // Male BMI is used when Sex is neither "F" nor "M".
-                GetReferenceData = (double[,])IndicatorChartControl.MaleWHOBMIData;
+                referenceData = IndicatorChartControl.MaleWHO2006BMIData;
 
-                if (YAxisPath.ToString().Equals("BodyMassIndex"))
+                if (YAxisPath.Equals("BodyMassIndex"))
                 {
 
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHOBMIData; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006BMIData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHOBMIData; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006BMIData; }
                 }
-                else if (YAxisPath.ToString().Equals("Height"))
+                else if (YAxisPath.Equals("Height"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006HAData; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006HAData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006HAData; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006HAData; }
                 }
-                else if (YAxisPath.ToString().Equals("Weight"))
+                else if (YAxisPath.Equals("Weight"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006WAData; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006WAData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006WAData; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006WAData; }
                 }
-                else if (YAxisPath.ToString().Equals("HeadCircumference"))
+                else if (YAxisPath.Equals("HeadCircumference"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006HCData; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006HCData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006HCData; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006HCData; }
                 }
-                else if (YAxisPath.ToString().Equals("MidUpperArmCircumference"))
+                else if (YAxisPath.Equals("MidUpperArmCircumference"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006ACData; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006ACData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006ACData; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006ACData; }
                 }
                 else
                 { return; }
@@ -378,29 +378,29 @@ namespace AnthStat.WPF.Presentation.Controls
                             var bezierSegment = new PolyBezierSegment();
                             bool start = true;
 
-                            for (int i = 0; i < GetReferenceData.Length / GetReferenceData.GetLength(1) - 1; i++)
+                            for (int i = 0; i < referenceData.Length / referenceData.GetLength(1) - 1; i++)
                             {
                                 // This factor converts column 0 onto the same scale as the x-axis
                                 // start and end values.
-                                double x = GetReferenceData[i, 0] * 0.00273785;
+                                double x = referenceData[i, 0] * 0.00273785;
                                 if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(XAxisEndValueProperty))
                                 {
-                                    x = x - (double)XAxisStartValue;
-                                    double y = GetReferenceData[i, j] - (double)YAxisStartValue;
+                                    x = x - XAxisStartValue;
+                                    double y = referenceData[i, j] - YAxisStartValue;
                                     // The start point is the first in-range row, and it is also
                                     // added as a Bezier point.
                                     if (i == 0 || start)
                                     {
-                                        segment.StartPoint = new Point(x * xLineHeight, height - (y * yLineHeight));
+                                        segment.StartPoint = new Point(x * xRatio, height - (y * yRatio));
                                         start = false;
                                     }
-                                    bezierSegment.Points.Add(new Point(x * xLineHeight, height - (y * yLineHeight)));
+                                    bezierSegment.Points.Add(new Point(x * xRatio, height - (y * yRatio)));
 
                                     // Curve labels are placed only for head and arm circumference.
                                     // Other indicators draw unlabelled curves.
-                                    if (YAxisPath.ToString().Equals("HeadCircumference") || (YAxisPath.ToString().Equals("MidUpperArmCircumference")))
+                                    if (YAxisPath.Equals("HeadCircumference") || (YAxisPath.Equals("MidUpperArmCircumference")))
                                     {
-                                        if (i == (GetReferenceData.Length / GetReferenceData.GetLength(1) - 2))
+                                        if (i == (referenceData.Length / referenceData.GetLength(1) - 2))
                                         {
                                             TextBlock text = new TextBlock();
                                             text.FontSize = 12;
@@ -432,8 +432,8 @@ namespace AnthStat.WPF.Presentation.Controls
 
                                             // The label is shifted 5 px right of the curve end and
                                             // 4 px up.
-                                            Canvas.SetLeft(text, x * xLineHeight + 5);
-                                            Canvas.SetTop(text, (height - y * yLineHeight - 4));
+                                            Canvas.SetLeft(text, x * xRatio + 5);
+                                            Canvas.SetTop(text, (height - y * yRatio - 4));
                                             canvasMain.Children.Add(text);
                                         }
                                     }
@@ -497,34 +497,34 @@ namespace AnthStat.WPF.Presentation.Controls
 
                 double width = canvasMain.ActualWidth;
                 double height = canvasMain.ActualHeight;
-                double xLineHeight = width / ((double)GetValue(XAxisEndValueProperty) - (double)GetValue(XAxisStartValueProperty));
-                double yLineHeight = height / ((double)GetValue(YAxisEndValueProperty) - (double)GetValue(YAxisStartValueProperty));
+                double xRatio = width / ((double)GetValue(XAxisEndValueProperty) - (double)GetValue(XAxisStartValueProperty));
+                double yRatio = height / ((double)GetValue(YAxisEndValueProperty) - (double)GetValue(YAxisStartValueProperty));
 
-                double[,] GetReferenceData;
+                double[,] referenceData;
                 // Male BMI is used when Sex is neither "F" nor "M".
-                GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2007BMIData;
+                referenceData = IndicatorChartControl.MaleWHO2007BMIData;
 
-                if (YAxisPath.ToString().Equals("BodyMassIndex"))
+                if (YAxisPath.Equals("BodyMassIndex"))
                 {
 
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2007BMIData; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2007BMIData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2007BMIData; }
+                    { referenceData = IndicatorChartControl.MaleWHO2007BMIData; }
                 }
-                else if (YAxisPath.ToString().Equals("Height"))
+                else if (YAxisPath.Equals("Height"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2007HAData; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2007HAData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2007HAData; }
+                    { referenceData = IndicatorChartControl.MaleWHO2007HAData; }
                 }
-                else if (YAxisPath.ToString().Equals("Weight"))
+                else if (YAxisPath.Equals("Weight"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2007WAData; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2007WAData; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2007WAData; }
+                    { referenceData = IndicatorChartControl.MaleWHO2007WAData; }
                 }
                 else
                 { return; }
@@ -540,26 +540,25 @@ namespace AnthStat.WPF.Presentation.Controls
                         var bezierSegment = new PolyBezierSegment();
                         bool start = true;
 
-                        // Row count is taken as Length / 16, so this depends on every table here
-                        // having exactly 16 columns.
-                        for (int i = 0; i < GetReferenceData.Length / 16 - 1; i++)
+                        // Row count is Length divided by the column count.
+                        for (int i = 0; i < referenceData.Length / referenceData.GetLength(1) - 1; i++)
                         {
-                            double x = GetReferenceData[i, 0] / 12;
+                            double x = referenceData[i, 0] / 12;
                             if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(XAxisEndValueProperty))
                             {
-                                x = x - (double)XAxisStartValue;
-                                double y = GetReferenceData[i, j] - (double)YAxisStartValue;
+                                x = x - XAxisStartValue;
+                                double y = referenceData[i, j] - YAxisStartValue;
                                 // The start point is the first in-range row.
                                 if (i == 0 || start)
                                 {
-                                    segment.StartPoint = new Point(x * xLineHeight, height - (y * yLineHeight));
+                                    segment.StartPoint = new Point(x * xRatio, height - (y * yRatio));
                                     start = false;
                                 }
-                                bezierSegment.Points.Add(new Point(x * xLineHeight, height - (y * yLineHeight)));
+                                bezierSegment.Points.Add(new Point(x * xRatio, height - (y * yRatio)));
 
                                 // Row count - 2 is the last row visited, so the label marks the
                                 // curve end, provided that row is in range.
-                                if (i == (GetReferenceData.Length / 16 - 2))
+                                if (i == (referenceData.Length / referenceData.GetLength(1) - 2))
                                 {
                                     TextBlock text = new TextBlock();
                                     text.FontSize = 12;
@@ -613,8 +612,8 @@ namespace AnthStat.WPF.Presentation.Controls
                                             break;
                                     }
 
-                                    Canvas.SetLeft(text, x * xLineHeight);
-                                    Canvas.SetTop(text, (height - y * yLineHeight - 5));
+                                    Canvas.SetLeft(text, x * xRatio);
+                                    Canvas.SetTop(text, (height - y * yRatio - 5));
                                     canvasMain.Children.Add(text);
                                 }
                             }
@@ -678,48 +677,48 @@ namespace AnthStat.WPF.Presentation.Controls
 
                 double width = canvasMain.ActualWidth;
                 double height = canvasMain.ActualHeight;
-                double xLineHeight = width / ((double)GetValue(XAxisEndValueProperty) - (double)GetValue(XAxisStartValueProperty));
-                double yLineHeight = height / ((double)GetValue(YAxisEndValueProperty) - (double)GetValue(YAxisStartValueProperty));
+                double xRatio = width / ((double)GetValue(XAxisEndValueProperty) - (double)GetValue(XAxisStartValueProperty));
+                double yRatio = height / ((double)GetValue(YAxisEndValueProperty) - (double)GetValue(YAxisStartValueProperty));
 
-                double[,] GetReferenceData;
+                double[,] referenceData;
                 // Male BMI is used when Sex is neither "F" nor "M".
-                GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006BMIData_SD;
+                referenceData = IndicatorChartControl.MaleWHO2006BMIData_SD;
 
-                if (YAxisPath.ToString().Equals("BodyMassIndex"))
+                if (YAxisPath.Equals("BodyMassIndex"))
                 {
 
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006BMIData_SD; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006BMIData_SD; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006BMIData_SD; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006BMIData_SD; }
                 }
-                else if (YAxisPath.ToString().Equals("Height"))
+                else if (YAxisPath.Equals("Height"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006HAData_SD; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006HAData_SD; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006HAData_SD; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006HAData_SD; }
                 }
-                else if (YAxisPath.ToString().Equals("Weight"))
+                else if (YAxisPath.Equals("Weight"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006WAData_SD; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006WAData_SD; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006WAData_SD; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006WAData_SD; }
                 }
-                else if (YAxisPath.ToString().Equals("HeadCircumference"))
+                else if (YAxisPath.Equals("HeadCircumference"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006HCData_SD; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006HCData_SD; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006HCData_SD; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006HCData_SD; }
                 }
-                else if (YAxisPath.ToString().Equals("MidUpperArmCircumference"))
+                else if (YAxisPath.Equals("MidUpperArmCircumference"))
                 {
                     if (personViewModel.Sex == "F")
-                    { GetReferenceData = (double[,])IndicatorChartControl.FemaleWHO2006ACData_SD; }
+                    { referenceData = IndicatorChartControl.FemaleWHO2006ACData_SD; }
                     else if (personViewModel.Sex == "M")
-                    { GetReferenceData = (double[,])IndicatorChartControl.MaleWHO2006ACData_SD; }
+                    { referenceData = IndicatorChartControl.MaleWHO2006ACData_SD; }
                 }
                 else
                 { return; }
@@ -731,31 +730,29 @@ namespace AnthStat.WPF.Presentation.Controls
                         var bezierSegment = new PolyBezierSegment();
                         bool start = true;
 
-                        // Row count is taken as Length / 10, so the table must have 10 columns.
-                        // The label check below divides by GetLength(1), and the two agree only
-                        // when that is also 10.
-                        for (int i = 0; i < GetReferenceData.Length / 10 - 1; i++)
+                        // Row count is Length divided by the column count.
+                        for (int i = 0; i < referenceData.Length / referenceData.GetLength(1) - 1; i++)
                         {
                             // Same conversion factor as the WHO percentile chart, so both charts
                             // share the x scale.
-                            double x = GetReferenceData[i, 0] * 0.00273785;
+                            double x = referenceData[i, 0] * 0.00273785;
                             if (x >= (double)GetValue(XAxisStartValueProperty) & x <= (double)GetValue(XAxisEndValueProperty))
                             {
-                                x = x - (double)XAxisStartValue;
-                                double y = GetReferenceData[i, j] - (double)YAxisStartValue;
+                                x = x - XAxisStartValue;
+                                double y = referenceData[i, j] - YAxisStartValue;
                                 // The start point is the first in-range row.
                                 if (i == 0 || start)
                                 {
-                                    segment.StartPoint = new Point(x * xLineHeight, height - (y * yLineHeight));
+                                    segment.StartPoint = new Point(x * xRatio, height - (y * yRatio));
                                     start = false;
                                 }
-                                bezierSegment.Points.Add(new Point(x * xLineHeight, height - (y * yLineHeight)));
+                                bezierSegment.Points.Add(new Point(x * xRatio, height - (y * yRatio)));
 
                                 // Labels are drawn only for head and arm circumference, as in the
                                 // WHO percentile chart.
-                                if (YAxisPath.ToString().Equals("HeadCircumference") || (YAxisPath.ToString().Equals("MidUpperArmCircumference")))
+                                if (YAxisPath.Equals("HeadCircumference") || (YAxisPath.Equals("MidUpperArmCircumference")))
                                 {
-                                    if (i == (GetReferenceData.Length / GetReferenceData.GetLength(1) - 2))
+                                    if (i == (referenceData.Length / referenceData.GetLength(1) - 2))
                                     {
                                         TextBlock text = new TextBlock();
                                         text.FontSize = 12;
@@ -793,8 +790,8 @@ namespace AnthStat.WPF.Presentation.Controls
 
                                         // The label is offset 5 px right and 4 px up from the
                                         // curve end.
-                                        Canvas.SetLeft(text, x * xLineHeight + 5);
-                                        Canvas.SetTop(text, (height - y * yLineHeight - 4));
+                                        Canvas.SetLeft(text, x * xRatio + 5);
+                                        Canvas.SetTop(text, (height - y * yRatio - 4));
                                         canvasMain.Children.Add(text);
                                     }
                                 }

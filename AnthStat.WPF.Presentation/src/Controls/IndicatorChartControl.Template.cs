@@ -33,7 +33,7 @@ namespace AnthStat.WPF.Presentation.Controls
                 // and sex.
                 double[,] WHOSD = MaleWHO2007BMIData_SD;
 
-                switch (YAxisPath.ToString())
+                switch (YAxisPath)
                 {
                     case "BodyMassIndex":
                         if (personvm.Sex == "F")
@@ -77,9 +77,9 @@ namespace AnthStat.WPF.Presentation.Controls
                     PolyBezierSegment pbs = new PolyBezierSegment();
                     bool isStartPointSet = true;
 
-                    // The row count assumes ten columns per row. The last row is never read. With
-                    // 100 rows, i runs from 0 to 98 and the label goes on row 98.
-                    for (int i = 0; i < (WHOSD.Length / 10) - 1; i++)
+                    // Row count is Length divided by the column count. The last row is never read.
+                    // With 100 rows, i runs from 0 to 98 and the label goes on row 98.
+                    for (int i = 0; i < (WHOSD.Length / WHOSD.GetLength(1)) - 1; i++)
                     {
                         // Converts months to years to match the X axis unit. Rows outside the
                         // visible range are skipped.
@@ -104,7 +104,7 @@ namespace AnthStat.WPF.Presentation.Controls
 
                             // The SD label is added only when the last row read lies inside the X
                             // range.
-                            if (i == (WHOSD.Length / 10) - 2)
+                            if (i == (WHOSD.Length / WHOSD.GetLength(1)) - 2)
                             {
                                 TextBlock textLineName = new TextBlock() { FontSize = 12 };
 

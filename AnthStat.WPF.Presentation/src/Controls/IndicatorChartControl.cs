@@ -17,8 +17,8 @@ namespace AnthStat.WPF.Presentation.Controls
         /// Reference tables shared by every instance of the control, filled once by the static
         /// constructor. Each row is x, then the sizes of the curves.
         /// </summary>
-        static double[,] MaleWHOBMIData;
-        static double[,] FemaleWHOBMIData;
+        static double[,] MaleWHO2006BMIData;
+        static double[,] FemaleWHO2006BMIData;
 
         static double[,] MaleWHO2006HAData;
         static double[,] FemaleWHO2006HAData;
@@ -107,8 +107,8 @@ namespace AnthStat.WPF.Presentation.Controls
         /// </summary>
         static IndicatorChartControl()
         {
-            MaleWHOBMIData = CreateTable(LmsReference.GetRows("bmianthro", Sex.Male), WHOPercentileZScores);
-            FemaleWHOBMIData = CreateTable(LmsReference.GetRows("bmianthro", Sex.Female), WHOPercentileZScores);
+            MaleWHO2006BMIData = CreateTable(LmsReference.GetRows("bmianthro", Sex.Male), WHOPercentileZScores);
+            FemaleWHO2006BMIData = CreateTable(LmsReference.GetRows("bmianthro", Sex.Female), WHOPercentileZScores);
             MaleWHO2006HAData = CreateTable(LmsReference.GetRows("lenanthro", Sex.Male), WHOPercentileZScores);
             FemaleWHO2006HAData = CreateTable(LmsReference.GetRows("lenanthro", Sex.Female), WHOPercentileZScores);
             MaleWHO2006WAData = CreateTable(LmsReference.GetRows("weianthro", Sex.Male), WHOPercentileZScores);
