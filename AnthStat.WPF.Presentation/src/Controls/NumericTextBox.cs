@@ -24,9 +24,9 @@ namespace AnthStat.WPF.Presentation.Controls
             if (e.Text != cultureInfo.NumberFormat.NumberDecimalSeparator)
             {
                 double num;
-                bool test = Double.TryParse(e.Text, NumberStyles.Any, cultureInfo, out num);
+                bool isNumber = Double.TryParse(e.Text, NumberStyles.Any, cultureInfo, out num);
                 
-                if (!test)
+                if (!isNumber)
                 {
                     e.Handled = true;
                 }
